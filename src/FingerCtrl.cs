@@ -48,7 +48,6 @@ namespace BrainMaster
 					// Perform the scaling
 					pinchScale = Mathf.Pow(pinchScale, Sensitivity);
 					transform.localScale *= pinchScale;
-					remainingScale += transform.localPosition - preScale;
 					// Zoom is kept between 1x and 2x on every axis; only x is checked, so scale
 					// must stay uniform.
 					if(transform.localScale.x < 1)
@@ -78,6 +77,7 @@ namespace BrainMaster
 					}
 					// Clamping also sets _isDrag, so any pinch cancels the tap on release.
 					CheckClampPosition();
+					remainingScale += transform.localPosition - preScale;
 
 				}
 
