@@ -172,5 +172,22 @@ namespace BrainMaster.Tests
 			Assert.Contains("\"Find the cup\"", resumed);
 			Assert.Contains("sound_off", resumed);
 		}
+
+		[Fact]
+		public void Tutorial_PlaysThroughItsThreeSteps()
+		{
+			var game = Start(true);
+			Assert.Contains("MaskRight at (240, 50)\n      Hand at (240, 50) playing handtap", Run(game, "wait 3", "show"));
+			var zoomStep = Run(game, "click answer1", "wait 0.8", "click answer2", "show");
+			Assert.Contains("Step1 at (300, 1040) green", zoomStep);
+			Assert.Contains("MaskLeft at (360, 50)\n      Hand at (360, 50) playing handzoom", zoomStep);
+			var dragStep = Run(game, "pinch 360 500 100 190", "click answer2", "wait 0.8", "show");
+			Assert.Contains("Step2 at (360, 1040) green", dragStep);
+			Assert.Contains("Hand at (780, 50) playing handDrag", dragStep);
+			Assert.Contains("Hand at (480, 50) playing handtap", Run(game, "drag 300 500 450 500", "show"));
+			var done = Run(game, "click answer3", "wait 0.8", "show");
+			Assert.DoesNotContain("Mask", done);
+			Assert.Contains("[sound] complete", done);
+		}
 	}
 }
