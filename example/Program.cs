@@ -2,7 +2,6 @@
 // scripts, registers the level prefabs, runs the frames and turns typed commands into touches and clicks.
 // It holds no game rule of its own.
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -10,6 +9,7 @@ using System.Reflection;
 using System.Text;
 using System.Text.Json;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
@@ -35,9 +35,12 @@ namespace BrainMaster.Example
 			var camera = new GameObject("Camera", typeof(Camera)).GetComponent<Camera>();
 			new GameObject("EventSystem", typeof(EventSystem));
 			new GameObject("DXAdTool", typeof(DXAdTool));
-			var tickWrong = Prefab(Ui("TickWrong", null, 0, 0, 60, 60, typeof(Image), typeof(Animator), typeof(DefineObject)));
-			var types = new[] { tickWrong, Prefab(Ui("TickRight", null, 0, 0, 60, 60, typeof(Image), typeof(DefineObject))), Prefab(Ui("DotSuccess", null, 0, 0, 20, 20, typeof(Image), typeof(DefineObject))), Prefab(new GameObject("ParticleRight", typeof(ParticleSystem), typeof(DefineObject))) };
-			Set(new GameObject("PoolMgr", typeof(PoolMgr)).GetComponent<PoolMgr>(), "_listPrefabs", types.Select((prefab, i) => new PoolItem { Name = prefab.name, Type = Set(prefab.GetComponent<DefineObject>(), "Type", (ObjectType)i).Type, PrfObject = prefab, Quantity = i == 1 ? 5 : 3 }).ToList());
+			var prefabs = new[] { Prefab(Ui("TickWrong", null, 0, 0, 60, 60, typeof(Image), typeof(Animator), typeof(DefineObject))), Prefab(Ui("TickRight", null, 0, 0, 60, 60, typeof(Image), typeof(DefineObject))), Prefab(Ui("DotSuccess", null, 0, 0, 20, 20, typeof(Image), typeof(DefineObject))), Prefab(new GameObject("ParticleRight", typeof(ParticleSystem), typeof(DefineObject))) };
+			for (int i = 0; i < prefabs.Length; i++)
+			{
+				prefabs[i].GetComponent<DefineObject>().Type = (ObjectType)i;
+			}
+			Set(new GameObject("PoolMgr", typeof(PoolMgr)).GetComponent<PoolMgr>(), "_listPrefabs", prefabs.Select((prefab, i) => new PoolItem { Name = prefab.name, Type = (ObjectType)i, PrfObject = prefab, Quantity = i == 1 ? 5 : 3 }).ToList());
 			var sound = new GameObject("SoundMgr", typeof(SoundMgr), typeof(AudioSource));
 			Set(Set(sound.GetComponent<SoundMgr>(), "_source", sound.GetComponent<AudioSource>()), "_listSound", Enum.GetValues<SoundType>().Select(t => new SoundDefine { SoundName = t.ToString(), Type = t, SoundClip = new AudioClip { name = t.ToString().ToLower() } }).ToList());
 
@@ -95,10 +98,10 @@ namespace BrainMaster.Example
 
 		static Text Label(string name, GameObject parent, float y) => Ui(name, parent.transform, 0, y, 600, 50, typeof(Text)).GetComponent<Text>();
 
-		static GameObject AddButton(string name, GameObject parent, float x, float y, Action onClick, params Type[] types)
+		static GameObject AddButton(string name, GameObject parent, float x, float y, UnityAction onClick, params Type[] types)
 		{
 			var button = Ui(name, parent.transform, x, y, 100, 100, types.Append(typeof(Button)).ToArray());
-			button.GetComponent<Button>().onClick.AddListener(() => onClick());
+			button.GetComponent<Button>().onClick.AddListener(onClick);
 			return button;
 		}
 
@@ -155,7 +158,10 @@ namespace BrainMaster.Example
 						{
 							Console.WriteLine($"no active button {words[1]}");
 						}
-						button?.onClick.Invoke();
+						else
+						{
+							button.onClick.Invoke();
+						}
 						break;
 					case "show":
 						foreach (var root in Engine.roots.ToList())

@@ -186,7 +186,11 @@ namespace UnityEngine
 
 		internal override void Frame()
 		{
-			foreach (var routine in routines?.ToList() ?? new List<Routine>())
+			if (routines == null)
+			{
+				return;
+			}
+			foreach (var routine in routines.ToList())
 			{
 				if (routine.Ready && !routine.Next())
 				{
