@@ -46,7 +46,7 @@ namespace BrainMaster
 				if (pinchScale != 1.0f)
 				{
 					// Perform the scaling
-					pinchScale = Mathf.Pow(pinchScale, Sensitivity);
+					pinchScale = Mathf.Clamp(Mathf.Pow(pinchScale, Sensitivity), 1 / transform.localScale.x, 2 / transform.localScale.x);
 					transform.localScale *= pinchScale;
 					// Zoom is kept between 1x and 2x on every axis; only x is checked, so scale
 					// must stay uniform.

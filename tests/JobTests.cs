@@ -100,6 +100,7 @@ namespace BrainMaster.Tests
 			Assert.Contains("Picture at (410, 450) scale 1.5 white", zoomed);
 			Assert.DoesNotContain("[sound]", zoomed);
 			Assert.Contains("Picture at (410, 450) scale 2 white", Run(game, "pinch 410 450 100 400", "show"));
+			Assert.Contains("Picture at (410, 450) scale 2 white", Run(game, "pinch 300 500 100 200", "show"));
 			Assert.Contains("Picture at (410, 450) white", Run(game, "pinch 410 450 400 50", "show"));
 		}
 
