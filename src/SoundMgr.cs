@@ -26,7 +26,7 @@ namespace BrainMaster
 		[SerializeField] AudioSource _source;
 
 		/// <summary>
-		/// False until UIManager calls OnOnffSound, so sounds played earlier are silent.
+		/// False until UIManager calls OnOffSound, so sounds played earlier are silent.
 		/// </summary>
 		bool _soundIsOn;
 		private void Start()
@@ -50,7 +50,7 @@ namespace BrainMaster
 			return _listSound.Find(x=>x.Type == type).SoundClip;
 		}
 
-		public void OnOnffSound(bool isOn)
+		public void OnOffSound(bool isOn)
 		{
 			_soundIsOn = isOn;
 		}

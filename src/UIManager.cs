@@ -23,7 +23,7 @@ namespace BrainMaster
 			_soundOn = PlayerPrefs.GetInt("sound-game", 0) == 0;
 			_imgSound.sprite = _soundOn ? _sprSoundOn : _sprSoundOff;
 
-			_soundCtrl.OnOnffSound(_soundOn);
+			_soundCtrl.OnOffSound(_soundOn);
 
 			StartCoroutine(IELoading());
 		}
@@ -89,7 +89,7 @@ namespace BrainMaster
 			PlayerPrefs.SetInt("sound-game", _soundOn ? 0 : 1);
 			_imgSound.sprite = _soundOn ? _sprSoundOn : _sprSoundOff;
 
-			_soundCtrl.OnOnffSound(_soundOn);
+			_soundCtrl.OnOffSound(_soundOn);
 		}
 		public void OnClickRateUs()
 		{
