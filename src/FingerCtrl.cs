@@ -34,9 +34,8 @@ namespace BrainMaster
 		{
 			if(_isTouch)
 			{
-				// Despite its name this holds the position before the pinch, used to spread the
-				// zoom's shift across frames.
-				var preScale = transform.localPosition;
+				// The position before the pinch, used to spread the zoom's shift across frames.
+				var prePosition = transform.localPosition;
 
 				// Get the fingers we want to use
 				var fingers = Use.GetFingers(false);
@@ -77,7 +76,7 @@ namespace BrainMaster
 					}
 					// Clamping also sets _isDrag, so any pinch cancels the tap on release.
 					CheckClampPosition();
-					remainingScale += transform.localPosition - preScale;
+					remainingScale += transform.localPosition - prePosition;
 
 				}
 
@@ -85,7 +84,7 @@ namespace BrainMaster
 				var factor = Lean.Touch.LeanTouch.GetDampenFactor(Dampening, Time.deltaTime);
 				var newScale = Vector3.Lerp(remainingScale, Vector3.zero, factor);
 
-				transform.localPosition = preScale + remainingScale - newScale;
+				transform.localPosition = prePosition + remainingScale - newScale;
 				remainingScale = newScale;
 			}
 		}
