@@ -98,9 +98,8 @@ namespace BrainMaster
 			{
 				return;
 			}
-			var type = defineObject.Type;
 			// Throws if the type never got a queue.
-			_dictionPools[type].Enqueue(obj);
+			_dictionPools[defineObject.Type].Enqueue(obj);
 			obj.transform.SetParent(transform);
 			obj.SetActive(false);
 		}

@@ -39,8 +39,7 @@ namespace BrainMaster
 			{
 				return;
 			}
-			var clip = GetAudio(type);
-			_source.clip = clip;
+			_source.clip = GetAudio(type);
 			_source.Play();
 		}
 
