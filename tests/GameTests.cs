@@ -10,9 +10,9 @@ using Xunit;
 namespace BrainMaster.Tests
 {
 	/// <summary>
-	/// Each job of the game played in the example's scene with a player's commands, checked on what it prints.
+	/// Each part of the game played in the example's scene with a player's commands, checked on what it prints.
 	/// </summary>
-	public class JobTests
+	public class GameTests
 	{
 		static readonly string[] AnswerPackOne = { "wait 3", "tap 160 750", "wait 0.8", "tap 510 400", "wait 0.8", "tap 310 200", "wait 1.5" };
 		readonly string _prefs = Path.GetTempFileName();
